@@ -499,7 +499,7 @@ namespace CaoProv.FTPS
         }
 
         /// <summary>
-        /// ASCII mode means text. None means text only for ".txt", compared case-insensitively.
+        /// ASCII mode means text. Auto means text only for ".txt", compared case-insensitively.
         /// Every other case means binary.
         /// </summary>
         private bool UseBinary()
@@ -509,7 +509,7 @@ namespace CaoProv.FTPS
             {
                 useBinary = false;
             }
-            else if (transferMode == TransferModes.None)
+            else if (transferMode == TransferModes.Auto)
             {
                 if (this.extension.ToLower() == ".txt")
                 {
@@ -731,7 +731,7 @@ namespace CaoProv.FTPS
                 {
                     useBinary = false;
                 }
-                else if (this.transferMode == TransferModes.None)
+                else if (this.transferMode == TransferModes.Auto)
                 {
                     // Unlike UseBinary, this comparison is case-sensitive, so ".TXT" is copied in
                     // binary.
@@ -771,7 +771,7 @@ namespace CaoProv.FTPS
             temp = Regex.Replace(temp.Replace('\\', '/'), "[/]+", "/");
             // Standard URI resolution applies. A leading '/' resolves from the server root, and
             // "../" climbs out of the parent folder.
-            Uri newUri = new Uri(new Uri(this.ftpHelper.ConnectInfo.BaseUri + ftpDirectory), temp);
+            Uri newUri = new Uri(new Uri(this.ftpHelper.ConnectInfo.BaseUri + ftpDirectory.TrimStart('/')), temp);
 
             string result = newUri.LocalPath;
             string temp2 = result;
@@ -830,7 +830,7 @@ namespace CaoProv.FTPS
                 {
                     useBinary = false;
                 }
-                else if (this.transferMode == TransferModes.None)
+                else if (this.transferMode == TransferModes.Auto)
                 {
                     // This comparison is case-sensitive, as in Copy.
                     if (this.extension == ".txt")
@@ -870,7 +870,7 @@ namespace CaoProv.FTPS
         }
 
         /// <summary>
-        /// This is the reverse of UseBinary. Binary, or None with a non-".txt" extension, returns
+        /// This is the reverse of UseBinary. Binary, or Auto with a non-".txt" extension, returns
         /// raw bytes. Every other case returns the text.
         /// </summary>
         private object GetValue()
@@ -880,7 +880,7 @@ namespace CaoProv.FTPS
             {
                 useBinary = true;
             }
-            else if (this.transferMode == TransferModes.None)
+            else if (this.transferMode == TransferModes.Auto)
             {
                 if (this.extension.ToLower() != ".txt")
                 {
@@ -914,7 +914,7 @@ namespace CaoProv.FTPS
             {
                 useBinary = false;
             }
-            else if (this.transferMode == TransferModes.None)
+            else if (this.transferMode == TransferModes.Auto)
             {
                 if (value is string)
                 {

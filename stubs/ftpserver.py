@@ -1,0 +1,21 @@
+#!/usr/bin/python3
+"""Stand-in for the robot controller's FTP(S) server: Debian's pyftpdlib on 127.0.0.1.
+
+usage: /usr/bin/python3 stubs/ftpserver.py PORT ROOT USER PASSWORD [CERTFILE]
+A CERTFILE (key and certificate in one PEM, as stubs/certs.sh makes them) turns on explicit FTPS.
+"""
+import sys
+
+from pyftpdlib.authorizers import DummyAuthorizer
+from pyftpdlib.handlers import FTPHandler, TLS_FTPHandler
+from pyftpdlib.servers import FTPServer
+
+port, root, user, password = sys.argv[1:5]
+handler = FTPHandler
+if len(sys.argv) > 5:
+    handler = TLS_FTPHandler
+    handler.certfile = sys.argv[5]
+    handler.tls_control_required = handler.tls_data_required = True
+handler.authorizer = DummyAuthorizer()
+handler.authorizer.add_user(user, password, root, perm="elradfmwMT")
+FTPServer(("127.0.0.1", int(port)), handler).serve_forever()
