@@ -14,6 +14,7 @@ namespace CaoProv.FTPS.Tests
     /// </summary>
     public sealed class StandIn : IDisposable
     {
+        private static readonly string Stubs = FindStubs();
         private static readonly Lazy<string> Certificates = new Lazy<string>(MakeCertificates);
 
         public readonly string Root = NewFolder();
@@ -30,7 +31,7 @@ namespace CaoProv.FTPS.Tests
             port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
 
-            string arguments = $"{Stubs()}/ftpserver.py {port} {Root} u p";
+            string arguments = $"{Stubs}/ftpserver.py {port} {Root} u p";
             if (certificate != null)
             {
                 arguments += $" {Certificates.Value}/{certificate}";
@@ -91,7 +92,7 @@ namespace CaoProv.FTPS.Tests
             return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
         }
 
-        private static string Stubs()
+        private static string FindStubs()
         {
             string folder = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(folder, "stubs", "ftpserver.py")))
@@ -103,8 +104,8 @@ namespace CaoProv.FTPS.Tests
 
         private static string MakeCertificates()
         {
-            string folder = Path.Combine(Stubs(), "certs");
-            Process.Start(new ProcessStartInfo("sh", $"{Stubs()}/certs.sh {folder}") { UseShellExecute = false }).WaitForExit();
+            string folder = Path.Combine(Stubs, "certs");
+            Process.Start(new ProcessStartInfo("sh", $"{Stubs}/certs.sh {folder}") { UseShellExecute = false }).WaitForExit();
             return folder;
         }
     }
