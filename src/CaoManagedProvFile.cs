@@ -576,7 +576,7 @@ namespace CaoProv.FTPS
             string destDirectory;
             if (string.IsNullOrEmpty(inputPath))
             {
-                destDirectory = this.refPath;
+                destDirectory = string.Empty;
             }
             else
             {
@@ -584,8 +584,8 @@ namespace CaoProv.FTPS
             }
 
             string destPath;
-            // destDirectory is never empty at this point, because refPath always ends in '/'.
-            if (destDirectory[destDirectory.Length - 1] == '/')
+            // An empty destDirectory stands for refPath itself.
+            if (destDirectory.Length == 0 || destDirectory[destDirectory.Length - 1] == '/')
             {
                 // Path.Combine discards refPath when destDirectory is rooted, so absolute local
                 // paths are used as given.

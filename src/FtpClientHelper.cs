@@ -158,9 +158,10 @@ namespace CaoProv.FTPS
             if (param.Overwrite)
                 existsMode = FtpLocalExists.Overwrite;
 
+            ftpClient.DownloadDataType = (param.UseBinary) ? FtpDataType.Binary : FtpDataType.ASCII;
             FtpStatus result = ftpClient.DownloadFile(param.DestPath, param.SourcePath, existsMode, FtpVerify.None, null);
 
-            if (result != FtpStatus.Success)
+            if (result == FtpStatus.Failed)
             {
                 throw new IOException("File download failed.");
             }
@@ -201,6 +202,7 @@ namespace CaoProv.FTPS
             }
 
             // ファイルをダウンロード
+            ftpClient.DownloadDataType = (useBinary) ? FtpDataType.Binary : FtpDataType.ASCII;
             ftpClient.Download(out dledBytes, absolutePath);
 
             return dledBytes;
@@ -234,6 +236,7 @@ namespace CaoProv.FTPS
 
             using (Stream ftpStream = new MemoryStream())
             {
+                ftpClient.DownloadDataType = FtpDataType.ASCII;
                 ftpClient.Download(ftpStream, absolutePath);
 
                 ftpStream.Position = 0;

@@ -1,4 +1,5 @@
 using System.IO;
+using FluentFTP;
 
 namespace CaoProv.FTPS
 {
@@ -38,7 +39,7 @@ namespace CaoProv.FTPS
         public FtpNode(string name, string parentPath)
         {
             Name = name;
-            Path = System.IO.Path.Combine(parentPath, name);
+            Path = parentPath.GetFtpPath(name);
         }
 
         /// <summary>

@@ -86,7 +86,7 @@ namespace CaoProv.FTPS
             IsPassive = false;
             NeedMatchName = false;
             EnableLog = false;
-            SslProtocols = SslProtocols.Tls11 | SslProtocols.Tls12 | SslProtocols.Default;
+            SslProtocols = SslProtocols.Tls11 | SslProtocols.Tls12;
         }
     }
 }

@@ -29,6 +29,16 @@ namespace CaoProv.FTPS.Tests
             }
         }
 
+        [Fact]
+        public void ReachesATls10OnlyServerOnlyWhenSecurityProtocolAsksForIt()
+        {
+            using (var standIn = new StandIn("server.pem", "TLSv1"))
+            {
+                Assert.ThrowsAny<Exception>(() => standIn.Connect());
+                Assert.NotEmpty((string[])standIn.Connect(",SecurityProtocol=2").get_FileNames(""));
+            }
+        }
+
         [Theory]
         [InlineData(",Port=x", typeof(FormatException))]
         [InlineData(",Passive=maybe", typeof(FormatException))]

@@ -98,15 +98,15 @@ namespace CaoProv.FTPS.Tests
         }
 
         [Theory]
-        [InlineData("a.txt", "", "AB")]
-        [InlineData("a.bin", "", new byte[] { 65, 66 })]
-        [InlineData("a.txt", "Mode=Binary", new byte[] { 65, 66 })]
-        [InlineData("a.bin", "Mode=ASCII", "AB")]
-        public void ValueGetsTextOrBytes(string name, string option, object expected)
+        [InlineData("a.txt", "", "A\r\nB")]
+        [InlineData("a.bin", "", new byte[] { 65, 10, 66 })]
+        [InlineData("a.txt", "Mode=Binary", new byte[] { 65, 10, 66 })]
+        [InlineData("a.bin", "Mode=ASCII", "A\r\nB")]
+        public void ValueGetsTextInAsciiOrBytes(string name, string option, object expected)
         {
             using (var standIn = new StandIn())
             {
-                standIn.Put(name, "AB");
+                standIn.Put(name, "A\nB");
                 Assert.Equal(expected, standIn.Connect().AddFile(name, option).Value);
             }
         }

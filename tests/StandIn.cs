@@ -24,7 +24,8 @@ namespace CaoProv.FTPS.Tests
         private readonly Process server;
 
         /// <param name="certificate">server.pem (trusted), untrusted.pem, or null for plain FTP</param>
-        public StandIn(string certificate = "server.pem")
+        /// <param name="tlsVersion">TLSv1 for a server that speaks TLS 1.0 alone</param>
+        public StandIn(string certificate = "server.pem", string tlsVersion = null)
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -34,7 +35,7 @@ namespace CaoProv.FTPS.Tests
             string arguments = $"{Stubs}/ftpserver.py {port} {Root} u p";
             if (certificate != null)
             {
-                arguments += $" {Certificates.Value}/{certificate}";
+                arguments += $" {Certificates.Value}/{certificate} {tlsVersion}";
             }
             server = Process.Start(new ProcessStartInfo("/usr/bin/python3", arguments) { UseShellExecute = false, RedirectStandardError = true });
             server.BeginErrorReadLine();

@@ -7,13 +7,26 @@ namespace CaoProv.FTPS.Tests
     public class TransferTests
     {
         [Fact]
-        public void DownloadsADirectoryTreeToTheReferenceFolder()
+        public void DownloadsADirectoryTreeToTheReferenceFolderInItsTransferMode()
         {
             using (var standIn = new StandIn())
             {
-                standIn.Put("sub/deep/d.txt", "d");
-                standIn.Connect().AddFile("sub", "").Execute("Download", "");
-                Assert.Equal("d", File.ReadAllText(Path.Combine(standIn.Local, "sub/deep/d.txt")));
+                standIn.Put("sub/deep/d.txt", "d\n");
+                standIn.Put("sub/deep/d.bin", "b\n");
+                var directory = standIn.Connect().AddFile("sub", "");
+                directory.Execute("Download", "");
+                // Auto takes ".txt" as text, which the server sends in ASCII with "\r\n".
+                string text = Path.Combine(standIn.Local, "sub/deep/d.txt");
+                string binary = Path.Combine(standIn.Local, "sub/deep/d.bin");
+                Assert.Equal("d\r\n", File.ReadAllText(text));
+                Assert.Equal("b\n", File.ReadAllText(binary));
+
+                // Without overwrite, a local file is kept and the rest still comes down.
+                File.WriteAllText(text, "old");
+                File.Delete(binary);
+                directory.Execute("Download", new object[] { "", false });
+                Assert.Equal("old", File.ReadAllText(text));
+                Assert.Equal("b\n", File.ReadAllText(binary));
             }
         }
 
@@ -29,7 +42,7 @@ namespace CaoProv.FTPS.Tests
 
                 string kept = Path.Combine(standIn.Local, "kept.txt");
                 File.WriteAllText(kept, "old");
-                Assert.Throws<IOException>(() => file.Execute("Download", new object[] { "kept.txt", false }));
+                file.Execute("Download", new object[] { "kept.txt", false });
                 Assert.Equal("old", File.ReadAllText(kept));
             }
         }
