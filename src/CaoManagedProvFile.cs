@@ -272,7 +272,7 @@ namespace CaoProv.FTPS
                 {
                     if (createType == CreateTypes.None)
                     {
-                        throw new COMException("File not found.", -2146369534);
+                        throw new COMException("File not found.", Error.E_FILENOTFOUND);
                     }
 
                     CreateDirectoryOrFile();
@@ -703,7 +703,7 @@ namespace CaoProv.FTPS
             // The root cannot be copied or moved, because the target would lie inside the source.
             if (this.Name == "/")
             {
-                throw new COMException("The destination directory is a subdirectory of the source directory.", -2146369533);
+                throw new COMException("The destination directory is a subdirectory of the source directory.", Error.E_SOURCEDESTSAME);
             }
 
             OptionStringParser parsedOption = new OptionStringParser(bstrOption);
@@ -804,7 +804,7 @@ namespace CaoProv.FTPS
 
             if (this.Name == "/")
             {
-                throw new COMException("The destination directory is a subdirectory of the source directory.", -2146369533);
+                throw new COMException("The destination directory is a subdirectory of the source directory.", Error.E_SOURCEDESTSAME);
             }
 
             OptionStringParser parsedOption = new OptionStringParser(bstrOption);

@@ -188,7 +188,7 @@ namespace CaoProv.FTPS
             // 最大バイトサイズ
             if (total > MAX_BYTESIZE)
             {
-                throw new COMException("Out of Memory.", unchecked((int)0x80000002));
+                throw new COMException("Out of Memory.", Error.E_OUTOFMEMORY);
             }
 
             // 一時的にバイトを確保
@@ -198,7 +198,7 @@ namespace CaoProv.FTPS
             }
             catch
             {
-                throw new COMException("Out of Memory.", unchecked((int)0x80000002));
+                throw new COMException("Out of Memory.", Error.E_OUTOFMEMORY);
             }
 
             // ファイルをダウンロード
@@ -231,7 +231,7 @@ namespace CaoProv.FTPS
             // 最大文字列サイズ
             if (total > MAX_STRSIZE)
             {
-                throw new COMException("Out of Memory.", unchecked((int)0x80000002));
+                throw new COMException("Out of Memory.", Error.E_OUTOFMEMORY);
             }
 
             using (Stream ftpStream = new MemoryStream())
@@ -248,7 +248,7 @@ namespace CaoProv.FTPS
                     }
                     catch
                     {
-                        throw new COMException("Out of Memory.", unchecked((int)0x80000002));
+                        throw new COMException("Out of Memory.", Error.E_OUTOFMEMORY);
                     }
                 }
             }
@@ -365,7 +365,7 @@ namespace CaoProv.FTPS
                 // 見つからない場合はファイルが存在しないと判断
                 if ((file == null) || (file is null))
                 {
-                    throw new COMException("File not found.", unchecked((int)0x80110002));
+                    throw new COMException("File not found.", Error.E_FILENOTFOUND);
                 }
 
                 size = file.Size;
@@ -395,7 +395,7 @@ namespace CaoProv.FTPS
                 // 見つからない場合はファイルが存在しないと判断
                 if ((file == null) || (file is null))
                 {
-                    throw new COMException("File not found.", unchecked((int)0x80110002));
+                    throw new COMException("File not found.", Error.E_FILENOTFOUND);
                 }
 
                 modified = file.Modified;
@@ -545,7 +545,7 @@ namespace CaoProv.FTPS
             if (IsSameOrSubDirectory(param.DestPath, param.SourcePath))
             {
                 throw new COMException("The destination directory is a subdirectory of the source directory.",
-                    unchecked((int)0x80110003));
+                    Error.E_SOURCEDESTSAME);
             }
 
             // コピー先フォルダを作る
@@ -648,7 +648,7 @@ namespace CaoProv.FTPS
             if (IsSameOrSubDirectory(param.DestPath, param.SourcePath))
             {
                 throw new COMException("The destination directory is a subdirectory of the source directory.",
-                    unchecked((int)0x80110003));
+                    Error.E_SOURCEDESTSAME);
             }
 
             // コピー先フォルダを作る
