@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Text.RegularExpressions;
-using CaoProv.FTPS;
 using FluentFTP;
 using ORiN2.CAO.Provider.Utility;
 using ORiN2.ManagedCaoProvBase;
@@ -683,9 +682,6 @@ namespace CaoProv.FTPS
 
                 object[] parameters = new object[] { result, 0 };
                 method.Invoke(obj, parameters);
-
-                types = null;
-                parameters = null;
             }
 
             return result;
@@ -774,13 +770,12 @@ namespace CaoProv.FTPS
             Uri newUri = new Uri(new Uri(this.ftpHelper.ConnectInfo.BaseUri + ftpDirectory.TrimStart('/')), temp);
 
             string result = newUri.LocalPath;
-            string temp2 = result;
             if (result.EndsWith("/"))
             {
-                temp2 = FluentFTP.FtpExtensions.GetFtpPath(result, this.NormalizedName);
+                result = FluentFTP.FtpExtensions.GetFtpPath(result, this.NormalizedName);
             }
 
-            return temp2;
+            return result;
         }
 
         public override void Delete(string bstrOption)
@@ -922,15 +917,12 @@ namespace CaoProv.FTPS
                 }
             }
 
-            Type ts = value.GetType();
-
             byte[] src = null;
             if (value is string)
             {
-                string temp = value as string;
-                src = Encoding.UTF8.GetBytes(temp);
+                src = Encoding.UTF8.GetBytes(value as string);
             }
-            else if (ts.IsArray)
+            else if (value.GetType().IsArray)
             {
                 object[] temp = ObjectToObjectArray(value);
                 src = new byte[temp.Length];

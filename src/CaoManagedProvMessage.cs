@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using ORiN2.ManagedCaoProvBase;
-using CaoProv.FTPS;
 
 namespace CaoProv.FTPS
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using CaoProv.FTPS;
 using ORiN2.ManagedCaoProvBase;
 
 namespace CaoProv.FTPS

@@ -115,7 +115,6 @@ namespace CaoProv.FTPS
         private object GetSystemVariableValue()
         {
             var info = this.GetSystemVariableInfo();
-            var key = info.Name.ToUpper();
             var flag = false;
             object value = null;
             switch (info.ParentObject)
@@ -149,7 +148,6 @@ namespace CaoProv.FTPS
         private object GetUserVariableValue()
         {
             var info = this.GetUserVariableInfo();
-            var key = info.Name.ToUpper();
             var flag = false;
             object value = null;
             switch (info.ParentObject)
@@ -182,7 +180,6 @@ namespace CaoProv.FTPS
         private void PutSystemVariableValue(object value)
         {
             var info = this.GetSystemVariableInfo();
-            var key = info.Name.ToUpper();
             var flag = false;
             switch (info.ParentObject)
             {
@@ -214,7 +211,6 @@ namespace CaoProv.FTPS
         private void PutUserVariableValue(object value)
         {
             var info = this.GetUserVariableInfo();
-            var key = info.Name.ToUpper();
             var flag = false;
             switch (info.ParentObject)
             {

@@ -57,7 +57,7 @@ namespace CaoProv.FTPS
             FtpTrace.EnableTracing = connectInfo.EnableLog;
 
             // クライアントの各種プロパティの設定
-            ftpClient = new FtpClient(ConnectInfo.Host, (int)ConnectInfo.Port, ConnectInfo.User, ConnectInfo.Password);
+            ftpClient = new FtpClient(ConnectInfo.Host, ConnectInfo.Port, ConnectInfo.User, ConnectInfo.Password);
 
 			if (ConnectInfo.EnabledSsl)
 			{
@@ -363,7 +363,7 @@ namespace CaoProv.FTPS
                                 FirstOrDefault(x => x.FullName == absolutePath);
 
                 // 見つからない場合はファイルが存在しないと判断
-                if ((file == null) || (file is null))
+                if (file == null)
                 {
                     throw new COMException("File not found.", Error.E_FILENOTFOUND);
                 }
@@ -393,7 +393,7 @@ namespace CaoProv.FTPS
                                 FirstOrDefault(x => x.FullName == absolutePath);
 
                 // 見つからない場合はファイルが存在しないと判断
-                if ((file == null) || (file is null))
+                if (file == null)
                 {
                     throw new COMException("File not found.", Error.E_FILENOTFOUND);
                 }
@@ -877,9 +877,7 @@ namespace CaoProv.FTPS
             {
                 var sourceFullPath = (sourcePath.EndsWith("/")) ? sourcePath : sourcePath + "/";
 
-                var compareA = destPath.StartsWith(sourceFullPath, StringComparison.InvariantCultureIgnoreCase);
-
-                return compareA;
+                return destPath.StartsWith(sourceFullPath, StringComparison.InvariantCultureIgnoreCase);
             }
         }
         #endregion

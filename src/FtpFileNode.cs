@@ -18,7 +18,7 @@ namespace CaoProv.FTPS
             }
         }
 
-        private string @extension = string.Empty;
+        private string extension = string.Empty;
 
         /// <summary>
         /// Constructor
