@@ -20,7 +20,7 @@ namespace CaoProv.FTPS
     [ComVisible(false)]
     public class CaoManagedProvFile : CaoManagedProvFileBase
     {
-        #region #region Fields
+        #region Fields
 
         private const string PATH_OPTION_KEY = "Path";
         private const string CREATE_OPTION_KEY = "@Create";
@@ -50,7 +50,7 @@ namespace CaoProv.FTPS
 
         #endregion
 
-        #region #region Properties
+        #region Properties
         public override string Path
         {
             get { return parentPath; }
@@ -133,7 +133,7 @@ namespace CaoProv.FTPS
 
         #endregion
 
-        #region #region Constructor
+        #region Constructor
         /// <summary>
         /// refPath is the local base folder for uploads and downloads. It is normalized to forward
         /// slashes and always ends in '/'. For example, "C:\\data" becomes "C:/data/", and a null
@@ -160,7 +160,7 @@ namespace CaoProv.FTPS
         }
         #endregion
 
-        #region #region CaoManagedProvFileBase Methods
+        #region CaoManagedProvFileBase Methods
 
         protected override void FinalInitialize(string bstrName, string bstrOption, CaoManagedProvBase parent)
         {
@@ -248,7 +248,7 @@ namespace CaoProv.FTPS
                 }
             }
 
-            bool flag = true;
+            bool updateProperties = true;
             try
             {
                 // Items at the top level are listed from the working directory, so "/" becomes the
@@ -308,7 +308,7 @@ namespace CaoProv.FTPS
                 // refresh is skipped.
                 if (createType == CreateTypes.None)
                 {
-                    flag = false;
+                    updateProperties = false;
                     throw ex;
                 }
                 else
@@ -320,7 +320,7 @@ namespace CaoProv.FTPS
             {
                 // This still runs after a fallback create, so a newly created object gets its
                 // size, date or children loaded.
-                if (flag)
+                if (updateProperties)
                 {
                     this.UpdateProperty();
                 }
@@ -410,7 +410,7 @@ namespace CaoProv.FTPS
             }
             else
             {
-                TransferDirectoryParameter parsedOption = ParserDownloadDirectoryCommandOption(option);
+                TransferDirectoryParameter parsedOption = ParseDownloadDirectoryCommandOption(option);
                 ftpHelper.DownloadDirectory(parsedOption);
             }
 
@@ -519,7 +519,7 @@ namespace CaoProv.FTPS
             return useBinary;
         }
 
-        private TransferDirectoryParameter ParserDownloadDirectoryCommandOption(object option)
+        private TransferDirectoryParameter ParseDownloadDirectoryCommandOption(object option)
         {
             if (option == null)
             {
@@ -712,11 +712,11 @@ namespace CaoProv.FTPS
 
             // The destination name is resolved relative to this object's parent folder on the
             // server.
-            string source = ConvertFTPFullPath(bstrName);
+            string destPath = ConvertFTPFullPath(bstrName);
 
             if (attribute == ProvFileType.Directory)
             {
-                TransferDirectoryParameter td = new TransferDirectoryParameter(this.FullPath, source, overwrite, this.transferMode);
+                TransferDirectoryParameter td = new TransferDirectoryParameter(this.FullPath, destPath, overwrite, this.transferMode);
                 this.ftpHelper.CopyDirectory(td);
             }
             else
@@ -737,7 +737,7 @@ namespace CaoProv.FTPS
                     }
                 }
 
-                TransferFileParameter tf = new TransferFileParameter(this.FullPath, source, overwrite, useBinary);
+                TransferFileParameter tf = new TransferFileParameter(this.FullPath, destPath, overwrite, useBinary);
                 this.ftpHelper.CopyFile(tf);
             }
 
@@ -749,7 +749,7 @@ namespace CaoProv.FTPS
         /// object's name is appended. For example, with parent "/a/", "b/" resolves to
         /// "/a/b/&lt;NormalizedName&gt;".
         /// </summary>
-        private string ConvertFTPFullPath(string source)
+        private string ConvertFTPFullPath(string destName)
         {
             string ftpDirectory = FluentFTP.FtpExtensions.GetFtpDirectoryName(this.FullPath);
             if (!ftpDirectory.EndsWith("/"))
@@ -757,17 +757,17 @@ namespace CaoProv.FTPS
                 ftpDirectory += "/";
             }
 
-            string temp = string.IsNullOrWhiteSpace(source) ? string.Empty : Regex.Replace(source.Replace('\\', '/'), "[/]+", "/");
+            string destPath = string.IsNullOrWhiteSpace(destName) ? string.Empty : Regex.Replace(destName.Replace('\\', '/'), "[/]+", "/");
 
-            if (temp == "/" || temp == string.Empty)
+            if (destPath == "/" || destPath == string.Empty)
             {
-                temp = this.ftpHelper.ConnectInfo.Root + temp;
+                destPath = this.ftpHelper.ConnectInfo.Root + destPath;
             }
 
-            temp = Regex.Replace(temp.Replace('\\', '/'), "[/]+", "/");
+            destPath = Regex.Replace(destPath.Replace('\\', '/'), "[/]+", "/");
             // Standard URI resolution applies. A leading '/' resolves from the server root, and
             // "../" climbs out of the parent folder.
-            Uri newUri = new Uri(new Uri(this.ftpHelper.ConnectInfo.BaseUri + ftpDirectory.TrimStart('/')), temp);
+            Uri newUri = new Uri(new Uri(this.ftpHelper.ConnectInfo.BaseUri + ftpDirectory.TrimStart('/')), destPath);
 
             string result = newUri.LocalPath;
             if (result.EndsWith("/"))
@@ -810,11 +810,11 @@ namespace CaoProv.FTPS
                 overwrite = bool.Parse(parsedOption.GetOption(OVERWRITE_OPTION_KEY));
             }
 
-            string source = ConvertFTPFullPath(bstrName);
+            string destPath = ConvertFTPFullPath(bstrName);
 
             if (attribute == ProvFileType.Directory)
             {
-                TransferDirectoryParameter td = new TransferDirectoryParameter(this.FullPath, source, overwrite, this.transferMode);
+                TransferDirectoryParameter td = new TransferDirectoryParameter(this.FullPath, destPath, overwrite, this.transferMode);
                 this.ftpHelper.MoveDirectory(td);
             }
             else
@@ -834,7 +834,7 @@ namespace CaoProv.FTPS
                     }
                 }
 
-                TransferFileParameter tf = new TransferFileParameter(this.FullPath, source, overwrite, useBinary);
+                TransferFileParameter tf = new TransferFileParameter(this.FullPath, destPath, overwrite, useBinary);
                 this.ftpHelper.MoveFile(tf);
             }
         }
@@ -924,12 +924,12 @@ namespace CaoProv.FTPS
             }
             else if (value.GetType().IsArray)
             {
-                object[] temp = ObjectToObjectArray(value);
-                src = new byte[temp.Length];
-                for (long i = 0; i < temp.Length; i++)
+                object[] elements = ObjectToObjectArray(value);
+                src = new byte[elements.Length];
+                for (long i = 0; i < elements.Length; i++)
                 {
                     // Convert.ToByte throws OverflowException for element values outside 0 to 255.
-                    src[i] = Convert.ToByte(temp[i]);
+                    src[i] = Convert.ToByte(elements[i]);
                 }
             }
             else

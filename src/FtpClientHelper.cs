@@ -622,14 +622,14 @@ namespace CaoProv.FTPS
             }
 
             // 転送元ファイルの内容を、メモリに取り込み、アップロード
-            byte[] ftpStream = default;
-            ftpClient.Download(out ftpStream, param.SourcePath);
+            byte[] fileBytes = default;
+            ftpClient.Download(out fileBytes, param.SourcePath);
 
             // アップロード
             var destName = destNewPath.GetFtpFileName();
 
             ftpClient.SetWorkingDirectory(destParentPath);
-            var result = ftpClient.Upload(ftpStream, destName,
+            var result = ftpClient.Upload(fileBytes, destName,
                                                 FtpRemoteExists.Overwrite);
 
             if (result == FtpStatus.Failed)
@@ -728,13 +728,13 @@ namespace CaoProv.FTPS
             }
 
             // アップロード
-            byte[] ftpStream = default;
-            ftpClient.Download(out ftpStream, param.SourcePath);
+            byte[] fileBytes = default;
+            ftpClient.Download(out fileBytes, param.SourcePath);
 
             var destName = destNewPath.GetFtpFileName();
 
             ftpClient.SetWorkingDirectory(destParentPath);
-            var result = ftpClient.Upload(ftpStream, destName,
+            var result = ftpClient.Upload(fileBytes, destName,
                                                 FtpRemoteExists.Overwrite);
 
             if (result == FtpStatus.Failed)
