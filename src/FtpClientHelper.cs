@@ -215,7 +215,6 @@ namespace CaoProv.FTPS
         /// <returns></returns>
         public string DownloadFileWithString(string absolutePath)
         {
-            var sb = new StringBuilder();
             string dledStr = string.Empty;
 
             // ファイルのバイトサイズを取得
@@ -334,7 +333,7 @@ namespace CaoProv.FTPS
             // リストを取得
             // FluentFTPでは、./ 及び ../ が対象外になっている
             var retLst = new List<string>();
-            retLst.AddRange(ftpClient.GetListing("", FtpListOption.NoPath).Select(x => x.Name).ToList());
+            retLst.AddRange(ftpClient.GetListing("", FtpListOption.NoPath).Select(x => x.Name));
 
             return retLst;
         }
