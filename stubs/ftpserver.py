@@ -2,6 +2,7 @@
 """Stand-in for the robot controller's FTP(S) server: Debian's pyftpdlib on 127.0.0.1.
 
 usage: /usr/bin/python3 stubs/ftpserver.py PORT ROOT USER PASSWORD [CERTFILE [TLSv1]]
+PORT 0 takes a free port and prints it once the server listens.
 A CERTFILE (key and certificate in one PEM, as stubs/certs.sh makes them) turns on explicit FTPS;
 TLSv1 makes it an old controller that speaks TLS 1.0 alone.
 """
@@ -26,4 +27,6 @@ if len(sys.argv) > 5:
         context.set_max_proto_version(SSL.TLS1_VERSION)
 handler.authorizer = DummyAuthorizer()
 handler.authorizer.add_user(user, password, root, perm="elradfmwMT")
-FTPServer(("127.0.0.1", int(port)), handler).serve_forever()
+server = FTPServer(("127.0.0.1", int(port)), handler)
+print(server.address[1], flush=True)
+server.serve_forever()

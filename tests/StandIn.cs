@@ -2,14 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 
 namespace CaoProv.FTPS.Tests
 {
     /// <summary>
-    /// Runs the FTP(S) stand-in (stubs/ftpserver.py) on a free port with a temporary root folder,
+    /// Runs the FTP(S) stand-in (stubs/ftpserver.py) on a port it picks with a temporary root folder,
     /// beside a temporary local folder for the provider's ReferencePath.
     /// </summary>
     public sealed class StandIn : IDisposable
@@ -27,29 +24,15 @@ namespace CaoProv.FTPS.Tests
         /// <param name="tlsVersion">TLSv1 for a server that speaks TLS 1.0 alone</param>
         public StandIn(string certificate = "server.pem", string tlsVersion = null)
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-
-            string arguments = $"{Stubs}/ftpserver.py {port} {Root} u p";
+            string arguments = $"{Stubs}/ftpserver.py 0 {Root} u p";
             if (certificate != null)
             {
                 arguments += $" {Certificates.Value}/{certificate} {tlsVersion}";
             }
-            server = Process.Start(new ProcessStartInfo("/usr/bin/python3", arguments) { UseShellExecute = false, RedirectStandardError = true });
+            server = Process.Start(new ProcessStartInfo("/usr/bin/python3", arguments) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
             server.BeginErrorReadLine();
-            for (int i = 0; ; i++)
-            {
-                try
-                {
-                    using (new TcpClient("127.0.0.1", port)) break;
-                }
-                catch (SocketException) when (i < 100)
-                {
-                    Thread.Sleep(100);
-                }
-            }
+            // The server binds a free port itself and prints it once it listens.
+            port = int.Parse(server.StandardOutput.ReadLine());
         }
 
         public string Option(string option = "")
