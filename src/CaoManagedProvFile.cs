@@ -572,15 +572,7 @@ namespace CaoProv.FTPS
             }
 
             string directory = Name.TrimStart('/');
-            string destDirectory;
-            if (string.IsNullOrEmpty(inputPath))
-            {
-                destDirectory = string.Empty;
-            }
-            else
-            {
-                destDirectory = inputPath.Replace('\\', '/');
-            }
+            string destDirectory = inputPath.Replace('\\', '/');
 
             string destPath;
             // An empty destDirectory stands for refPath itself.
